@@ -5,7 +5,6 @@ using ABB.Robotics.Tps.Windows.Forms;
 using ABB.Robotics.Tps.Resources;
 using ABB.Robotics.Controllers;
 using ABB.Robotics.Controllers.EventLogDomain;
-using ABB.Robotics.Controllers.IOSystemDomain;
 using ABB.Robotics.Processes.PickMaster;
 
 namespace ABB.Robotics.Processes.PickMaster

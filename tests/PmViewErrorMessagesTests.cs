@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ABB.Robotics.Tps.Resources;
+using ABB.Robotics.Tps.Windows.Forms;
+using Xunit;
+using Forms = System.Windows.Forms;
+
+namespace ABB.Robotics.Processes.PickMaster
+{
+	/// <summary>
+	/// The event log view as the example opens it, on an event log file of the test's own
+	/// </summary>
+	public class PmViewErrorMessagesTests : IDisposable
+	{
+		string _file = Path.GetTempFileName();
+		PmViewErrorMessages _view;
+
+		#region Helpers
+		static string Msg(int category, int number, string type, string time, string title)
+		{
+			return string.Format("<Message Category=\"{0}\" Number=\"{1}\" Type=\"{2}\" TimeStamp=\"2026-12-11T{3}\"><Title>{4}</Title></Message>",
+				category, number, type, time, title);
+		}
+
+		void Open(params string[] messages)
+		{
+			// the thread the view runs on is a forms thread, as in the application
+			SynchronizationContext.SetSynchronizationContext(new Forms.WindowsFormsSynchronizationContext());
+			File.WriteAllText(_file, "<EventLog>" + string.Concat(messages) + "</EventLog>");
+			Environment.SetEnvironmentVariable("CONTROLLER_EVENTLOG", _file);
+			_view = new PmViewErrorMessages(new PmProject(),
+				new TpsResourceManager("ABB.Robotics.Processes.PickMaster.Strings", typeof(PmProject).Assembly));
+			_view.Show();
+			Forms.Application.DoEvents();
+		}
+
+		ListView List
+		{
+			get { return _view.Controls.OfType<ListView>().Single(); }
+		}
+
+		string[] Row(int index)
+		{
+			return List.Items[index].SubItems.Cast<Forms.ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
+		}
+
+		void Press(string text)
+		{
+			_view.Controls.OfType<CommandBar>().Single().MenuItems.OfType<MenuItem>().Single(m => m.Text == text).PerformClick();
+		}
+
+		public void Dispose()
+		{
+			_view.Dispose();
+			File.Delete(_file);
+		}
+		#endregion
+
+		[Fact]
+		public void Opens_listing_the_pickmaster_messages_newest_on_top()
+		{
+			Open(Msg(11, 2394, "Error", "09:15:02", "Conveyor stopped"),
+				Msg(11, 2400, "Error", "09:16:00", "Not PickMaster's number"),
+				Msg(1, 2395, "Error", "09:17:00", "Not the process category"),
+				Msg(11, 2396, "Warning", "10:20:30", "Item queue nearly full"),
+				Msg(11, 2393, "Information", "11:00:00", new string('x', 340)));
+
+			Assert.Equal("PickMaster event log", _view.Text);
+			Assert.Equal(new[] { "Code", "Title", "Date" }, List.Columns.Cast<Forms.ColumnHeader>().Select(c => c.Text));
+			Assert.Equal(3, List.Items.Count);
+			Assert.Equal(new[] { "2393", new string('x', 327) + "...", "2026-12-11 11:0:0" }, Row(0));
+			Assert.Equal(new[] { "2396", "Item queue nearly full", "2026-12-11 10:20:30" }, Row(1));
+			Assert.Equal(new[] { "2394", "Conveyor stopped", "2026-12-11 9:15:2" }, Row(2));
+			Assert.Equal(new[] { 1, 0, 2 }, List.Items.Cast<Forms.ListViewItem>().Select(i => i.ImageIndex));
+		}
+
+		[Fact]
+		public void Clear_empties_the_list()
+		{
+			Open(Msg(11, 2394, "Error", "09:15:02", "Conveyor stopped"));
+
+			Press("Clear");
+
+			Assert.Empty(List.Items);
+		}
+
+		[Fact]
+		public void OK_closes_the_view_and_disposes_the_controller()
+		{
+			Open(Msg(11, 2394, "Error", "09:15:02", "Conveyor stopped"));
+
+			Press("OK");
+
+			Assert.True(_view.IsDisposed);
+			Assert.Null(typeof(PmViewErrorMessages).GetField("_ctrl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(_view));
+		}
+	}
+}
