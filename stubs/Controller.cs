@@ -1,10 +1,13 @@
 // Stand-in for the robot controller the pendant sits on (a device, not rebuilt here) and its event log.
 // The event log is the XML file named by the environment variable CONTROLLER_EVENTLOG, read when the Controller is created:
 // <EventLog><Message Category="11" Number="2394" Type="Error" TimeStamp="2026-12-11T09:15:02"><Title>..</Title>..</Message></EventLog>
-// in the order written. Messages added to the file later are written to the log then.
+// in the order written. Messages added to the file later are written to the log then: MessageWritten is raised for each
+// on the thread that created the Controller.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace ABB.Robotics.Controllers
@@ -48,11 +51,15 @@ namespace ABB.Robotics.Controllers.EventLogDomain
 	{
 		string _file;
 		List<EventLogMessage> _messages;
+		SynchronizationContext _context;
+		Timer _timer;
 
 		public EventLog(string file)
 		{
 			_file = file;
 			_messages = Read();
+			_context = SynchronizationContext.Current ?? new SynchronizationContext();
+			_timer = new Timer(delegate { _context.Post(ReadWritten, null); }, null, 500, 500);
 		}
 
 		public event MessageWrittenEventHandler MessageWritten;
@@ -60,6 +67,31 @@ namespace ABB.Robotics.Controllers.EventLogDomain
 		List<EventLogMessage> Read()
 		{
 			return XDocument.Load(_file).Root.Elements("Message").Select(m => new EventLogMessage(m)).ToList();
+		}
+
+		/// <summary>
+		/// Writes the messages added to the file since it was last read
+		/// </summary>
+		void ReadWritten(object state)
+		{
+			if (_timer == null)
+				return;
+			List<EventLogMessage> messages;
+			try
+			{
+				messages = Read();
+			}
+			catch (XmlException)
+			{
+				// the file is being written: read it next time
+				return;
+			}
+			for (int i = _messages.Count; i < messages.Count; i++)
+			{
+				_messages.Add(messages[i]);
+				if (MessageWritten != null)
+					MessageWritten(this, new MessageWrittenEventArgs(messages[i]));
+			}
 		}
 
 		/// <summary>
@@ -74,6 +106,11 @@ namespace ABB.Robotics.Controllers.EventLogDomain
 
 		public void Dispose()
 		{
+			if (_timer != null)
+			{
+				_timer.Dispose();
+				_timer = null;
+			}
 		}
 	}
 

@@ -15,6 +15,7 @@ namespace ABB.Robotics.Processes.PickMaster
 	public class PmViewErrorMessagesTests : IDisposable
 	{
 		string _file = Path.GetTempFileName();
+		string _messages = "";
 		PmViewErrorMessages _view;
 
 		#region Helpers
@@ -24,11 +25,20 @@ namespace ABB.Robotics.Processes.PickMaster
 				category, number, type, time, title);
 		}
 
+		/// <summary>
+		/// Adds the messages to the event log file, as the controller writes them
+		/// </summary>
+		void Write(params string[] messages)
+		{
+			_messages += string.Concat(messages);
+			File.WriteAllText(_file, "<EventLog>" + _messages + "</EventLog>");
+		}
+
 		void Open(params string[] messages)
 		{
 			// the thread the view runs on is a forms thread, as in the application
 			SynchronizationContext.SetSynchronizationContext(new Forms.WindowsFormsSynchronizationContext());
-			File.WriteAllText(_file, "<EventLog>" + string.Concat(messages) + "</EventLog>");
+			Write(messages);
 			Environment.SetEnvironmentVariable("CONTROLLER_EVENTLOG", _file);
 			_view = new PmViewErrorMessages(new PmProject(),
 				new TpsResourceManager("ABB.Robotics.Processes.PickMaster.Strings", typeof(PmProject).Assembly));
@@ -44,6 +54,19 @@ namespace ABB.Robotics.Processes.PickMaster
 		string[] Row(int index)
 		{
 			return List.Items[index].SubItems.Cast<Forms.ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
+		}
+
+		/// <summary>
+		/// Runs the view until its list changes, five seconds at the most
+		/// </summary>
+		void WaitForTheList()
+		{
+			int count = List.Items.Count;
+			for (int i = 0; i < 100 && List.Items.Count == count; i++)
+			{
+				Thread.Sleep(50);
+				Forms.Application.DoEvents();
+			}
 		}
 
 		void Press(string text)
@@ -84,6 +107,26 @@ namespace ABB.Robotics.Processes.PickMaster
 			Press("Clear");
 
 			Assert.Empty(List.Items);
+		}
+
+		[Fact]
+		public void Messages_written_while_open_appear_on_top()
+		{
+			Open(Msg(11, 2394, "Error", "09:15:02", "Conveyor stopped"));
+
+			Write(Msg(11, 2396, "Warning", "10:20:30", "Item queue nearly full"), Msg(11, 2400, "Error", "10:20:31", "Not PickMaster's number"),
+				Msg(4, 2397, "Error", "10:20:32", "Not the process category"));
+			WaitForTheList();
+
+			Assert.Equal(2, List.Items.Count);
+			Assert.Equal(new[] { "2396", "Item queue nearly full", "2026-12-11 10:20:30" }, Row(0));
+			Assert.Equal(0, List.Items[0].ImageIndex);
+
+			Press("Clear");
+			Write(Msg(11, 2393, "Information", "10:21:00", "Runtime started"));
+			WaitForTheList();
+
+			Assert.Equal("2393", Assert.Single(List.Items.Cast<Forms.ListViewItem>()).Text);
 		}
 
 		[Fact]
