@@ -122,14 +122,14 @@ namespace ABB.Robotics.Tps.Windows.Forms
 	}
 
 	/// <summary>
-	/// The pendant's fonts by name: "Font" and the size, "b" at the end for bold
+	/// The pendant's fonts by name: "Font" and the size in pixels, "b" at the end for bold
 	/// </summary>
 	public class DesignerFont
 	{
 		public DesignerFont(string name)
 		{
 			Font = new Font(FontFamily.GenericSansSerif, int.Parse(name.Substring(4, 2)),
-				name.EndsWith("b") ? FontStyle.Bold : FontStyle.Regular);
+				name.EndsWith("b") ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
 		}
 
 		public Font Font { get; private set; }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using ABB.Robotics.Tps.Resources;
 using ABB.Robotics.Tps.Windows.Forms;
@@ -19,10 +20,10 @@ namespace ABB.Robotics.Processes.PickMaster
 		PmViewErrorMessages _view;
 
 		#region Helpers
-		static string Msg(int category, int number, string type, string time, string title)
+		static string Msg(int category, int number, string type, string time, string title, string body = "")
 		{
-			return string.Format("<Message Category=\"{0}\" Number=\"{1}\" Type=\"{2}\" TimeStamp=\"2026-12-11T{3}\"><Title>{4}</Title></Message>",
-				category, number, type, time, title);
+			return string.Format("<Message Category=\"{0}\" Number=\"{1}\" Type=\"{2}\" TimeStamp=\"2026-12-11T{3}\"><Title>{4}</Title>{5}</Message>",
+				category, number, type, time, title, body);
 		}
 
 		/// <summary>
@@ -69,9 +70,25 @@ namespace ABB.Robotics.Processes.PickMaster
 			}
 		}
 
-		void Press(string text)
+		void Press(Forms.Control view, string text)
 		{
-			_view.Controls.OfType<CommandBar>().Single().MenuItems.OfType<MenuItem>().Single(m => m.Text == text).PerformClick();
+			view.Controls.OfType<CommandBar>().Single().MenuItems.OfType<MenuItem>().Single(m => m.Text == text).PerformClick();
+		}
+
+		/// <summary>
+		/// Activates a row as a double-click or Enter on it does, giving the message view it opens
+		/// </summary>
+		Message Activate(int row)
+		{
+			List.Items[row].Selected = true;
+			typeof(Forms.ListView).GetMethod("OnItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(List, new object[] { EventArgs.Empty });
+			Forms.Application.DoEvents();
+			return _view.OwnedForms.OfType<Message>().Last();
+		}
+
+		static string[] Texts(Message message)
+		{
+			return message.Controls.OfType<TextBox>().Select(t => t.Text).ToArray();
 		}
 
 		public void Dispose()
@@ -104,7 +121,7 @@ namespace ABB.Robotics.Processes.PickMaster
 		{
 			Open(Msg(11, 2394, "Error", "09:15:02", "Conveyor stopped"));
 
-			Press("Clear");
+			Press(_view, "Clear");
 
 			Assert.Empty(List.Items);
 		}
@@ -122,7 +139,7 @@ namespace ABB.Robotics.Processes.PickMaster
 			Assert.Equal(new[] { "2396", "Item queue nearly full", "2026-12-11 10:20:30" }, Row(0));
 			Assert.Equal(0, List.Items[0].ImageIndex);
 
-			Press("Clear");
+			Press(_view, "Clear");
 			Write(Msg(11, 2393, "Information", "10:21:00", "Runtime started"));
 			WaitForTheList();
 
@@ -134,10 +151,59 @@ namespace ABB.Robotics.Processes.PickMaster
 		{
 			Open(Msg(11, 2394, "Error", "09:15:02", "Conveyor stopped"));
 
-			Press("OK");
+			Press(_view, "OK");
 
 			Assert.True(_view.IsDisposed);
-			Assert.Null(typeof(PmViewErrorMessages).GetField("_ctrl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(_view));
+			Assert.Null(typeof(PmViewErrorMessages).GetField("_ctrl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_view));
+		}
+
+		[Fact]
+		public void Activating_a_row_opens_its_message()
+		{
+			Open(Msg(11, 2394, "Error", "09:05:02", "Conveyor stopped", "<Description>The conveyor stopped.</Description>"
+				+ "<Consequences>Picking stops.</Consequences><Causes>Encoder lost.</Causes><Actions>Check the encoder.</Actions>"),
+				Msg(11, 2396, "Warning", "10:20:30", "Item queue nearly full"));
+
+			Message message = Activate(1);
+
+			Assert.Equal("Event message", message.Text);
+			Assert.Equal(new[] { "2026-12-11 09:05:02", "Conveyor stopped",
+				"Description\nThe conveyor stopped.\n\nConsequences\nPicking stops.\n\nProbable causes\nEncoder lost.\n\nRecommended actions\nCheck the encoder.",
+				"Event message 2394" }, Texts(message).OrderBy(t => t, StringComparer.Ordinal));
+			Assert.Equal(32, message.Controls.OfType<Forms.PictureBox>().Single().Image.Width);
+		}
+
+		[Fact]
+		public void Message_OK_closes_it_and_leaves_the_list_open()
+		{
+			Open(Msg(11, 2394, "Error", "09:05:02", "Conveyor stopped"));
+			Message message = Activate(0);
+
+			Press(message, "OK");
+
+			Assert.True(message.IsDisposed);
+			Assert.True(_view.Visible);
+			Assert.Single(List.Items);
+		}
+
+		[Fact]
+		public void A_message_written_after_Clear_opens_from_its_row()
+		{
+			Open(Msg(11, 2394, "Error", "09:05:02", "Conveyor stopped"), Msg(11, 2395, "Error", "09:06:00", "Robot stopped"));
+			Press(_view, "Clear");
+			Write(Msg(11, 2396, "Warning", "10:20:30", "Item queue nearly full"));
+			WaitForTheList();
+
+			Assert.Contains("Event message 2396", Texts(Activate(0)));
+		}
+
+		[Fact]
+		public void Empty_and_missing_body_sections_are_left_out()
+		{
+			Open(Msg(11, 2394, "Error", "09:05:02", "Conveyor stopped",
+				"<Description>The conveyor stopped.</Description><Consequences></Consequences><Actions>Check the encoder.</Actions>"));
+
+			Assert.Contains("Description\nThe conveyor stopped.\n\nRecommended actions\nCheck the encoder.", Texts(Activate(0)));
 		}
 	}
 }
