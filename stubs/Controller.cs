@@ -160,7 +160,7 @@ namespace ABB.Robotics.Controllers.EventLogDomain
 		public string Body { get; private set; }
 
 		/// <summary>
-		/// Leaves the message readable: a view reads the messages it has listed after disposing them
+		/// Releases nothing: the message holds only what was read from the file
 		/// </summary>
 		public void Dispose()
 		{

@@ -259,7 +259,8 @@ namespace ABB.Robotics.Processes.PickMaster
 					   elem.Number == 2397 || elem.Number == 2398 ||
 					   elem.Number == 2399)
 						writeElogMessage(elem);
-					elem.Dispose();
+					else
+						elem.Dispose();
 				}
 			}
 		}
